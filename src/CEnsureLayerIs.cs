@@ -1,0 +1,27 @@
+using UnityEngine;
+
+[ExecuteInEditMode]
+public class CEnsureLayerIs : MonoBehaviour {
+	[SerializeField]
+	private string m_Layer = "Default";
+	private int m_LayerInt = -1;
+
+	void Update() {
+		// -1 doubles as "not resolved yet", so an unknown layer name is looked up again every
+		// frame.
+		if( m_LayerInt == -1 ) {
+			m_LayerInt = LayerMask.NameToLayer( m_Layer );
+		}
+		// Only the root's layer is compared; a child changed on its own is fixed only when the
+		// root's layer is also wrong.
+		if( gameObject.layer != m_LayerInt ) {
+			SetLayerRecursively( transform );
+		}
+	}
+	private void SetLayerRecursively( Transform t ) {
+		t.gameObject.layer = m_LayerInt;
+		foreach( Transform cT in t ) {
+			SetLayerRecursively( cT );
+		}
+	}
+}

@@ -1,0 +1,46 @@
+using UnityEngine;
+
+/// <summary>
+/// Lets Instance be used from another object's Awake before this one has run its own Awake.
+/// </summary>
+public class CSingletonImmediatelyAvailable<T> : CSingleton<T> where T : CSingletonImmediatelyAvailable<T>
+{
+	//=============================================================================================
+	// A version of singleton that can immediately create the singleton non-destructively from 
+	// another Awake if it doesn't exist yet. This may not work well with sub sub classes.
+	//=============================================================================================
+	protected void Awake()
+	{
+        // Does not call base.Awake, so m_Logger stays unset and duplicates are silently ignored.
+        if (_instance == null)
+		{
+			_instance = (T)this;
+            
+            // Can't use Awake because it won't get called since it's already in Awake.
+            Init();
+		}
+	}
+
+    protected virtual void Init()
+    {
+	}
+
+    public static new T Instance
+    {
+        get
+        {
+            // Only init if it doesn't already exist.
+            if (_instance == null)
+            {
+                // Finds an object already in the scene; if there is none, singleton is null and
+                // the following call throws.
+                T singleton = GameObject.FindObjectOfType<T>();
+
+                // Call Awake manually since we're in here
+                singleton.Awake();
+            }
+
+            return _instance;
+        }
+    }
+}
