@@ -61,9 +61,7 @@ public static class CDebugging {
 
 		var sb = new StringBuilder( "[" );
 		if( array.Count > 0 ) {
-			// The first element skips PrettyPrint, so a null item here prints as an empty string
-			// instead of "null".
-			sb.Append( array[ 0 ] );
+			sb.Append( PrettyPrint( array[ 0 ] ) );
 		}
 		for( int i = 1; i < array.Count; i++ ) {
 			sb.Append( ", " + PrettyPrint( array[ i ] ) );

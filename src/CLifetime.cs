@@ -62,7 +62,7 @@ public class CLifetime : MonoBehaviour
         if ( m_delay > 0.0f )
         {
             gameObject.SetActive( false );
-            StartCoroutine( COWakeUp( m_delay ) );
+            CoroutineRunner.Instance.StartCoroutine( COWakeUp( m_delay ) );
             return;
         }
 

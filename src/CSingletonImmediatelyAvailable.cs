@@ -11,7 +11,8 @@ public class CSingletonImmediatelyAvailable<T> : CSingleton<T> where T : CSingle
 	//=============================================================================================
 	protected void Awake()
 	{
-        // Does not call base.Awake, so m_Logger stays unset and duplicates are silently ignored.
+        m_Logger = Serilog.Log.ForContext<T>();
+        // Does not call base.Awake, so duplicates are silently ignored.
         if (_instance == null)
 		{
 			_instance = (T)this;

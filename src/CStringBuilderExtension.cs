@@ -33,4 +33,12 @@ public static class CStringBuilderExtension
         }
         return true;
     }
+
+    /// <summary>
+    /// Appends the number's digits.
+    /// </summary>
+    public static SystemStringBuilder Concat( this SystemStringBuilder sb, int value )
+    {
+        return sb.Append( value );
+    }
 }
