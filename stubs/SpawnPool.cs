@@ -10,7 +10,7 @@ namespace PathologicalGames {
 		private readonly HashSet< Transform > m_Spawned = new HashSet< Transform >();
 
 		public Transform Spawn( Transform prefab ) {
-			var instance = m_PrefabOf.Keys.FirstOrDefault( t => m_PrefabOf[ t ] == prefab && !m_Spawned.Contains( t ) );
+			var instance = m_PrefabOf.FirstOrDefault( pair => pair.Value == prefab && !m_Spawned.Contains( pair.Key ) ).Key;
 			if( instance == null ) {
 				instance = Instantiate( prefab, transform );
 				m_PrefabOf[ instance ] = prefab;
