@@ -245,6 +245,7 @@ public abstract class CAsyncSingleton<T> : CAsyncSingletonBase where T : CAsyncS
 		// A null parent places the clone at the scene root.
 		var obj = Instantiate( _InstanceInBundle, parent );
 		Reorder( obj );
+		obj.RegisterInstance();
 		return obj;
 	}
 	public T CreateInstance( Transform parent, bool worldPositionStays ) {
@@ -259,6 +260,7 @@ public abstract class CAsyncSingleton<T> : CAsyncSingletonBase where T : CAsyncS
 
 		var obj = Instantiate( _InstanceInBundle, parent, worldPositionStays );
 		Reorder( obj );
+		obj.RegisterInstance();
 		return obj;
 	}
 	public T CreateInstance( Vector3 position, Quaternion rotation ) {
@@ -279,6 +281,7 @@ public abstract class CAsyncSingleton<T> : CAsyncSingletonBase where T : CAsyncS
 			obj = Instantiate( _InstanceInBundle, position, rotation );
 		}
 		Reorder( obj );
+		obj.RegisterInstance();
 		return obj;
 	}
 	public T CreateInstance( Vector3 position, Quaternion rotation, Transform parent ) {
@@ -293,6 +296,7 @@ public abstract class CAsyncSingleton<T> : CAsyncSingletonBase where T : CAsyncS
 
 		var obj = Instantiate( _InstanceInBundle, position, rotation, parent );
 		Reorder( obj );
+		obj.RegisterInstance();
 		return obj;
 	}
 

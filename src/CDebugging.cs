@@ -96,9 +96,8 @@ public static class CDebugging {
 	/// </summary>
 	public static void Validate( GameObject target, HashSet< GameObject > childrenToExclude ) {
 		foreach( MonoBehaviour monoBehaviour in target.GetComponents< MonoBehaviour >() ) {
-			// Picks up only a public instance method named Validate taking no arguments; an
-			// overloaded Validate throws AmbiguousMatchException.
-			MethodInfo mi = monoBehaviour.GetType().GetMethod( "Validate" );
+			// Picks up only a public method named Validate taking no arguments.
+			MethodInfo mi = monoBehaviour.GetType().GetMethod( "Validate", System.Type.EmptyTypes );
 			if( mi != null ) {
 				mi.Invoke( monoBehaviour, new object[ 0 ] );
 			}

@@ -5,8 +5,7 @@ using UnityEngine;
 [ExecuteInEditMode]
 public class CGUID : MonoBehaviour {
 	/// <summary>
-	/// Holds only objects that already had an id when their Awake ran in the editor; removed on
-	/// destroy.
+	/// Holds the objects whose Awake ran in the editor; removed on destroy.
 	/// </summary>
 	private static HashSet< CGUID > s_AllGUID = new HashSet< CGUID >();
 	[SerializeField]
@@ -17,6 +16,9 @@ public class CGUID : MonoBehaviour {
 	private void Awake() {
 		if( string.IsNullOrEmpty( m_Guid ) ) {
 			m_Guid = Guid.NewGuid().ToString();
+			if( Application.isEditor ) {
+				s_AllGUID.Add( this );
+			}
 		} else if( Application.isEditor ) {
 			// A new id is generated only in edit mode; in play mode the duplicate is logged and
 			// left as is.

@@ -24,6 +24,7 @@ public class CLifetime : MonoBehaviour
     public UnityEngine.Events.UnityEvent EVENT_Timeout;
 
     private Coroutine DestroyCoroutine = null;
+    private Coroutine WakeUpCoroutine = null;
 
     private void Start()
     {
@@ -48,6 +49,9 @@ public class CLifetime : MonoBehaviour
     {
         if ( DestroyCoroutine != null )
             StopCoroutine( DestroyCoroutine );
+        // The wake-up runs on the runner, since this object is inactive during the delay.
+        if ( WakeUpCoroutine != null )
+            CoroutineRunner.Instance.StopCoroutine( WakeUpCoroutine );
     }
     public void OnDespawned( SpawnPool pool )
     {
@@ -62,7 +66,7 @@ public class CLifetime : MonoBehaviour
         if ( m_delay > 0.0f )
         {
             gameObject.SetActive( false );
-            CoroutineRunner.Instance.StartCoroutine( COWakeUp( m_delay ) );
+            WakeUpCoroutine = CoroutineRunner.Instance.StartCoroutine( COWakeUp( m_delay ) );
             return;
         }
 

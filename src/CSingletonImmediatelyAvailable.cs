@@ -33,9 +33,11 @@ public class CSingletonImmediatelyAvailable<T> : CSingleton<T> where T : CSingle
             // Only init if it doesn't already exist.
             if (_instance == null)
             {
-                // Finds an object already in the scene; if there is none, singleton is null and
-                // the following call throws.
+                // Finds an object already in the scene; if there is none, that is reported and
+                // null returned.
                 T singleton = GameObject.FindObjectOfType<T>();
+                if (singleton == null)
+                    return CSingleton<T>.Instance;
 
                 // Call Awake manually since we're in here
                 singleton.Awake();

@@ -109,9 +109,15 @@ public class SceneScriptTests : EngineTest {
 		prefab.gameObject.AddComponent< CLifetime >().m_lifetime = 1;
 		var bullet = pool.Spawn( prefab );
 		var cancelled = pool.Spawn( prefab );
+		var flarePrefab = UnityHost.Prefab( "Flare" ).transform;
+		var flareLife = flarePrefab.gameObject.AddComponent< CLifetime >();
+		flareLife.m_lifetime = 1;
+		flareLife.m_delay = 1;
+		var flare = pool.Spawn( flarePrefab );
 		Run( 0.1f );
 		Assert.False( late.gameObject.activeSelf );
 		cancelled.GetComponent< CLifetime >().OnDespawned( pool );
+		pool.Despawn( flare );
 
 		Run( 1.2f );
 		Assert.True( disabled );
@@ -125,6 +131,7 @@ public class SceneScriptTests : EngineTest {
 		Run( 1.2f );
 		Assert.False( late );
 		Assert.True( forever.gameObject.activeSelf );
+		Assert.False( flare.gameObject.activeSelf );
 	}
 
 	[Fact]
