@@ -62,7 +62,7 @@ public class CCloneOrInstantiate : MonoBehaviour {
 		m_AlreadyCloned = true;
 
 		for( int i = 0; i < count; i++ ) {
-			Transform copy = Instantiate( cachedTransform ) as Transform;
+			Transform copy = Instantiate( cachedTransform );
 
 			// RectTransforms keep their local layout through SetParent(false); plain transforms
 			// get their local values copied back after reparenting.

@@ -19,7 +19,7 @@ public class CInstantiateObject : MonoBehaviour {
 		T ret = null;
 		if( obj != null ) {
 			// Keeps the prefab's rotation but uses the given position.
-			ret = (T) Instantiate( obj, position, obj.transform.rotation );
+			ret = Instantiate( obj, position, obj.transform.rotation );
 			if( activate && !ret.gameObject.activeSelf ) {
 				ret.gameObject.SetActive( true );
 			}
