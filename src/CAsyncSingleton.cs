@@ -304,9 +304,9 @@ public abstract class CAsyncSingleton<T> : CAsyncSingletonBase where T : CAsyncS
 	/// Moves object to before any other sibling with lesser priority. Assumes children of same parent are sorted in
 	/// ascending order already.
 	/// </summary>
-	private static void Reorder( T _obj ) {
-		var myTransform = _obj.transform;
-		var myOrder = _obj.__SingletonSiblingOrder;
+	private static void Reorder( T obj ) {
+		var myTransform = obj.transform;
+		var myOrder = obj.__SingletonSiblingOrder;
 
 		var siblingIndex = myTransform.GetSiblingIndex();
 		var parent = myTransform.parent;

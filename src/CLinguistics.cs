@@ -29,16 +29,16 @@ public static class CLinguistics
 
         // The last two remaining items get the comma and the joining word, e.g. four items give A,
         // B, C, and D.
-        IEnumerable<string> v = items.Skip( items.Count() - 2 );
+        IEnumerable<string> lastTwo = items.Skip( items.Count() - 2 );
 
-        if (v.Count() == 2)
+        if (lastTwo.Count() == 2)
         {
-            m_sStringBuilder.Append( ", " + v.First() + "," );
+            m_sStringBuilder.Append( ", " + lastTwo.First() + "," );
         }
 
-        if (v.Count() > 0)
+        if (lastTwo.Count() > 0)
         {
-            m_sStringBuilder.Append( " " + combineWord + " " + v.Last() );
+            m_sStringBuilder.Append( " " + combineWord + " " + lastTwo.Last() );
         }
 
         if (items.Count() == 0 && !string.IsNullOrEmpty(singularVerb))

@@ -47,9 +47,9 @@ public class CIntLock
 /// </summary>
 public class CExpiringLock
 {
-    public CExpiringLock( float m_Duration )
+    public CExpiringLock( float duration )
     {
-        m_EndTime = Time.time + m_Duration;
+        m_EndTime = Time.time + duration;
     }
     public bool Expired()
     {
@@ -66,8 +66,8 @@ public class CExpiringLock
     /// </summary>
     public static CExpiringLock CreateIfNewer( CExpiringLock priorLock, float duration )
     {
-        bool newLockDurationMuchLongerThanPriorLock = ((priorLock == null) || (Time.time + duration > priorLock.m_EndTime));
-        if (!newLockDurationMuchLongerThanPriorLock)
+        bool newLockEndsLaterThanPriorLock = ((priorLock == null) || (Time.time + duration > priorLock.m_EndTime));
+        if (!newLockEndsLaterThanPriorLock)
             return priorLock;
         return new CExpiringLock( duration );
     }
